@@ -373,6 +373,7 @@ namespace SystemLink_Offline_Load
             //--
             lstAudits = new List<AUDIT>();
             bStopOverWrite = false;
+            dfXMLFull = new DEBUG_FILE(); dfXMLErrors = new DEBUG_FILE(); dfInternalDetail = new DEBUG_FILE(); dfSuccessFailure = new DEBUG_FILE();
             InitializeComponent();
         }
         public Form1(string strUsername, string strPassword, string strMappingLoc = "", string strDataLoc = "", string strTableName = "", string strRemainOpen = "")
@@ -385,6 +386,7 @@ namespace SystemLink_Offline_Load
             //--
             lstAudits = new List<AUDIT>();
             bStopOverWrite = false;
+            dfXMLFull = new DEBUG_FILE(); dfXMLErrors = new DEBUG_FILE(); dfInternalDetail = new DEBUG_FILE(); dfSuccessFailure = new DEBUG_FILE();
             //--
             ProcessCMDCall(strUsername, strPassword, strMappingLoc, strDataLoc, strTableName, !(strRemainOpen.Trim().ToLower() == "true"));
         }
