@@ -5,4 +5,9 @@ set -e
 ROOT="$(cd "$(dirname "$0")" && pwd)"
 . "$ROOT/stubs/services.sh"
 dotnet build "$ROOT/src" -v q -nologo >/dev/null
+dotnet build "$ROOT/stubs/SystemLinkServer" -v q -nologo >/dev/null
+#--the SystemLink servlet stand-in, on the config's PortNo, with the XA user of stubs/xa.sql
+PORT=$(grep -A1 '"PortNo"' "$ROOT/src/App.config" | grep -o '[0-9]\+')
+mono "$ROOT/stubs/SystemLinkServer/bin/Debug/net48/SystemLinkServer.exe" "$PORT" xauser xapass &
+trap "kill $!" EXIT
 mono "$ROOT/src/bin/Debug/net48/SystemLink_Offline_Load.exe" "$@"

@@ -519,7 +519,7 @@ namespace SystemLink_Offline_Load
         #region FILEPROCESS METHODS
         public string getFileName(string strFilePath, bool bIncludeExtension = true)
         {
-            int iLastBackSlash = strFilePath.LastIndexOf("\\");
+            int iLastBackSlash = strFilePath.LastIndexOfAny(new char[] { '\\', '/' });
             int iLastPeriod = strFilePath.LastIndexOf(".");
             //--
             if (iLastBackSlash != -1 && bIncludeExtension) return strFilePath.Substring(iLastBackSlash + 1);
@@ -529,7 +529,7 @@ namespace SystemLink_Offline_Load
         }
         public string getFilePath(string strFilePath)
         {
-            int iLastBackSlash = strFilePath.LastIndexOf("\\");
+            int iLastBackSlash = strFilePath.LastIndexOfAny(new char[] { '\\', '/' });
             //--
             if (iLastBackSlash != -1) return strFilePath.Substring(0, iLastBackSlash);
             else return "";
@@ -2468,6 +2468,7 @@ namespace SystemLink_Offline_Load
                             for (int k = 0; k < lstDataEntries[j].DATA_ROWS[i].MAPPINGS.Length; k++)
                             {
                                 dfInternalDetail.WRITE(true, String.Format("Mapping sheet {0}", k));
+                                bool bUpdateInserted = false;
                                 //--
                                 if (!Progress.SKIP_MAPPINGS &&
                                     (lstDataEntries[j].DATA_ROWS[i].ROW_RESULT == DataResult.WIP ||
@@ -2486,7 +2487,7 @@ namespace SystemLink_Offline_Load
                                             if (SystemLinkRequest(lstDataEntries[j], lstDataEntries[j].DATA_ROWS[i].MAPPINGS[k], i))
                                             {
                                                 dfInternalDetail.WRITE(true, "Row " + (iCurrRow + i).ToString() + ": XML Compiled");
-                                                Progress.ROW_SUCCESS = true;
+                                                Progress.ROW_SUCCESS = true; Progress.TRANSACTION_SUCCESS = true;
                                                 //--
                                                 reader = PostXML(ref client, strXmlDoc, strSystemURL, out strResponse);
                                                 while (reader.Read())
@@ -2508,7 +2509,7 @@ namespace SystemLink_Offline_Load
                                                             // With create-fail-update, a failed create inserts a
                                                             // copy of the mapping as an update right after it.
                                                             // The loop re-reads MAPPINGS.Length, so the update
-                                                            // runs next for this row.
+                                                            // runs next for this row, as its own transaction.
                                                             if (lstDataEntries[j].DATA_ROWS[i].MAPPINGS[k].CREATE_FAIL_UPDATE)
                                                             {
                                                                 if (lstDataEntries[j].DATA_ROWS[i].MAPPINGS[k].ACTION == Action.CREATE)
@@ -2522,6 +2523,7 @@ namespace SystemLink_Offline_Load
                                                                     eleMAPP.XML_ACTION = Action.UPDATE;
                                                                     lstMAPP.Insert(k + 1, eleMAPP);
                                                                     lstDataEntries[j].DATA_ROWS[i].MAPPINGS = lstMAPP.ToArray();
+                                                                    bUpdateInserted = true;
                                                                 }
                                                             }
                                                             // iRow records the mapping index that failed. The
@@ -2591,16 +2593,15 @@ namespace SystemLink_Offline_Load
                                         }
                                         if (lstDataEntries[j].DATA_ROWS[i].MAPPINGS[k].CREATE_FAIL_UPDATE)
                                         {
-                                            // Under create-fail-update, a failing create
-                                            // (ROW_SUCCESS still false) keeps the row unsuccessful
+                                            // Under create-fail-update, a failing create that
+                                            // inserted its update keeps the row unsuccessful
                                             // without skipping. This lets the inserted update
-                                            // decide the outcome. Any other mapping sets the row
+                                            // decide the outcome. Any mapping sets the row
                                             // result from its own transaction.
-                                            Progress.ROW_SUCCESS = (lstDataEntries[j].DATA_ROWS[i].MAPPINGS[k].ACTION == Action.CREATE && 
-                                                Progress.ROW_SUCCESS == false) ? Progress.ROW_SUCCESS : Progress.TRANSACTION_SUCCESS;
-                                            // A create that failed and skipped its update would
-                                            // also land here and stop the remaining sheets.
-                                            if (!Progress.ROW_SUCCESS)
+                                            Progress.ROW_SUCCESS = Progress.TRANSACTION_SUCCESS;
+                                            // A create that failed with no update inserted
+                                            // also lands here and stops the remaining sheets.
+                                            if (!Progress.ROW_SUCCESS && !bUpdateInserted)
                                             {
                                                 Progress.SKIP_MAPPINGS = true;
                                                 dfInternalDetail.WRITE(true, "Skip Mapping");

@@ -1,17 +1,23 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using SystemLink_Offline_Load;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace SystemLink_Offline_Load.Tests
 {
-    //--Drives Form1 through its own controls, as a user does
+    //--Drives Form1 through its own controls, as a user does, on files the tests make
     public static class FormDriver
     {
         public const string USER = "xauser", PASSWORD = "xapass";
+        public const int PORT = 18765; // the PortNo setting
+        public static readonly string PROGRAM_FOLDER = Path.GetDirectoryName(Application.ExecutablePath);
 
         public static T Get<T>(Form form, string strName) where T : Control
         {
@@ -21,14 +27,68 @@ namespace SystemLink_Offline_Load.Tests
         {
             Get<Button>(form, strName).PerformClick();
         }
-        public static Form1 Login(string strUser = USER, string strPassword = PASSWORD)
+        public static Form1 Login(string strUser = USER, string strPassword = PASSWORD, Form1 form = null)
         {
-            Form1 form = new Form1();
+            form = form ?? new Form1();
             form.Show();
             Get<TextBox>(form, "txtUserName").Text = strUser;
             Get<TextBox>(form, "txtPassword").Text = strPassword;
             Click(form, "btnLogin");
             return form;
+        }
+        //--as Browse then Submit do
+        public static void Submit(Form form, string strMapping, string strData)
+        {
+            Get<TextBox>(form, "txtMapping").Text = strMapping;
+            Get<TextBox>(form, "txtData").Text = strData;
+            Click(form, "btnSubmit");
+        }
+        public static string Message(Form form)
+        {
+            return Get<Label>(form, "lblError").Text;
+        }
+        public static SystemLinkServer.SystemLinkServer StartServlet(string strPassword = PASSWORD)
+        {
+            return new SystemLinkServer.SystemLinkServer(PORT, USER, strPassword);
+        }
+        public static string NewFolder()
+        {
+            string strFolder = Path.Combine(Path.GetTempPath(), "offline-load-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(strFolder);
+            return strFolder;
+        }
+        //--one cell a '|', "#SHEET Name" starts a sheet
+        public static string Workbook(string strFile, params string[] arrLines)
+        {
+            IWorkbook workbook = strFile.EndsWith(".xls") ? (IWorkbook)new HSSFWorkbook() : new XSSFWorkbook();
+            ISheet sheet = null;
+            foreach (string strLine in arrLines)
+            {
+                if (strLine.StartsWith("#SHEET ")) { sheet = workbook.CreateSheet(strLine.Substring(7)); continue; }
+                IRow row = sheet.CreateRow(sheet.PhysicalNumberOfRows);
+                string[] arrCells = strLine.Split('|');
+                for (int c = 0; c < arrCells.Length; c++)
+                    if (arrCells[c] != "") row.CreateCell(c).SetCellValue(arrCells[c]);
+            }
+            using (FileStream fs = File.Create(strFile)) workbook.Write(fs);
+            return strFile;
+        }
+        //--the first sheet, a row of cell texts a row
+        public static List<string[]> ReadSheet(string strFile)
+        {
+            using (FileStream fs = File.OpenRead(strFile))
+            {
+                ISheet sheet = WorkbookFactory.Create(fs).GetSheetAt(0);
+                return Enumerable.Range(0, sheet.LastRowNum + 1).Select(r => sheet.GetRow(r))
+                    .Select(row => row == null ? new string[0] : Enumerable.Range(0, Math.Max(0, (int)row.LastCellNum))
+                    .Select(c => row.GetCell(c) == null ? "" : row.GetCell(c).ToString()).ToArray()).ToList();
+            }
+        }
+        //--an Item mapping: C the item number (key, size 10), D the description (size 20)
+        public static string[] ItemMapping(string strAction, string strSheet = "Items")
+        {
+            return new[] { "#SHEET " + strSheet, "Domain Class|com.mapics.epdm.Item", "Action|" + strAction, "Template|none",
+                "Column|Attribute|Type|Key|Size|Field", "C|itemNumber|A|Y|10", "D|description|A|N|20" };
         }
     }
 }
