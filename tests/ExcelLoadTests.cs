@@ -7,15 +7,11 @@ using static SystemLink_Offline_Load.Tests.FormDriver;
 
 namespace SystemLink_Offline_Load.Tests
 {
-    public class ExcelLoadTests : IDisposable
+    public class ExcelLoadTests : LoadTest
     {
-        string strFolder = NewFolder();
-        SystemLinkServer.SystemLinkServer server = StartServlet();
-        public void Dispose() { server.Stop(); }
-
         string Data(string strFile, params string[] arrRows)
         {
-            return Workbook(Path.Combine(strFolder, strFile), new[] { "#SHEET Data", "Error|Result|Item|Description" }.Concat(arrRows).ToArray());
+            return Workbook(InFolder(strFile), new[] { "#SHEET Data", "Error|Result|Item|Description" }.Concat(arrRows).ToArray());
         }
         //--A100 loaded, then loaded again with another description
         string LoadTwice(Form1 form, string strMapping)
@@ -25,14 +21,13 @@ namespace SystemLink_Offline_Load.Tests
             Submit(form, strMapping, strData);
             return strData;
         }
-        string[] Creates() { return server.LINES.Where(x => x.StartsWith("Create") || x.StartsWith("Update")).ToArray(); }
 
         [Theory]
         [InlineData(".xlsx")]
         [InlineData(".xls")]
         public void SubmitLoadsEachRowAndSkipsSucceededRowsNextTime(string strExtension)
         {
-            string strMapping = Workbook(Path.Combine(strFolder, "Items" + strExtension), ItemMapping("Create"));
+            string strMapping = Workbook(InFolder("Items" + strExtension), ItemMapping("Create"));
             string strData = Data("Data" + strExtension, "||A100|Widget", "||A200|Gadget");
             using (Form1 form = Login())
             {
@@ -54,7 +49,7 @@ namespace SystemLink_Offline_Load.Tests
         [Fact]
         public void CommandLineRunLoadsAtOnceAndRemainsOpen()
         {
-            string strMapping = Workbook(Path.Combine(strFolder, "Items.xlsx"), ItemMapping("Create"));
+            string strMapping = Workbook(InFolder("Items.xlsx"), ItemMapping("Create"));
             string strData = Data("Data.xlsx", "||A100|Widget");
             using (Form1 form = new Form1(USER, PASSWORD, strMapping, strData, "", "true"))
             {
@@ -82,7 +77,7 @@ namespace SystemLink_Offline_Load.Tests
         [Fact]
         public void CreateOfAnExistingObjectIsFollowedByAnUpdate()
         {
-            string strMapping = Workbook(Path.Combine(strFolder, "Items.xlsx"), ItemMapping("Create"));
+            string strMapping = Workbook(InFolder("Items.xlsx"), ItemMapping("Create"));
             using (Form1 form = Login())
             {
                 string strData = LoadTwice(form, strMapping);
@@ -94,7 +89,7 @@ namespace SystemLink_Offline_Load.Tests
         [Fact]
         public void CreateOfAnExistingObjectFailsWithoutCreateFailUpdate()
         {
-            string strMapping = Workbook(Path.Combine(strFolder, "Items.xlsx"), ItemMapping("Create|false"));
+            string strMapping = Workbook(InFolder("Items.xlsx"), ItemMapping("Create|false"));
             using (Form1 form = Login())
             {
                 string strData = LoadTwice(form, strMapping);
@@ -111,8 +106,8 @@ namespace SystemLink_Offline_Load.Tests
         [Fact]
         public void SiblingMappingRunsAfterTheFirst()
         {
-            string strMapping = Workbook(Path.Combine(strFolder, "Items.xlsx"), ItemMapping("Create|false"));
-            Workbook(Path.Combine(strFolder, "Items_2.xlsx"), ItemMapping("Update"));
+            string strMapping = Workbook(InFolder("Items.xlsx"), ItemMapping("Create|false"));
+            Workbook(InFolder("Items_2.xlsx"), ItemMapping("Update"));
             using (Form1 form = Login())
             {
                 string strData = LoadTwice(form, strMapping);
@@ -124,7 +119,7 @@ namespace SystemLink_Offline_Load.Tests
         [Fact]
         public void ValueLongerThanItsSizeIsLeftOut()
         {
-            string strMapping = Workbook(Path.Combine(strFolder, "Items.xlsx"), ItemMapping("Create"));
+            string strMapping = Workbook(InFolder("Items.xlsx"), ItemMapping("Create"));
             string strData = Data("Data.xlsx", "||A100|A description far over twenty", "||A200-TOO-LONG|Gadget");
             using (Form1 form = Login())
             {
@@ -141,7 +136,7 @@ namespace SystemLink_Offline_Load.Tests
             server = StartServlet("another");
             using (Form1 form = Login())
             {
-                Submit(form, Workbook(Path.Combine(strFolder, "Items.xlsx"), ItemMapping("Create")), Data("Data.xlsx", "||A100|Widget"));
+                Submit(form, Workbook(InFolder("Items.xlsx"), ItemMapping("Create")), Data("Data.xlsx", "||A100|Widget"));
                 Assert.Empty(Creates());
                 Assert.Equal("-I- Upload Failed", Message(form));
             }

@@ -91,4 +91,15 @@ namespace SystemLink_Offline_Load.Tests
                 "Column|Attribute|Type|Key|Size|Field", "C|itemNumber|A|Y|10", "D|description|A|N|20" };
         }
     }
+    //--a test with a folder of its own and the servlet stand-in running
+    public abstract class LoadTest : IDisposable
+    {
+        protected string strFolder = FormDriver.NewFolder();
+        protected SystemLinkServer.SystemLinkServer server = FormDriver.StartServlet();
+        public void Dispose() { server.Stop(); }
+
+        protected string InFolder(string strFile) { return Path.Combine(strFolder, strFile); }
+        //--the Create and Update lines that the servlet stand-in printed
+        protected string[] Creates() { return server.LINES.Where(x => x.StartsWith("Create") || x.StartsWith("Update")).ToArray(); }
+    }
 }

@@ -1,11 +1,14 @@
 // STAND-IN for the Jet/ACE OLE DB providers (Windows parts; Mono's System.Data.OleDb throws
 // NotImplementedException). Compiled into the program, so these types win over System.Data's.
 // Only the members that Form1 calls are here. A connection whose Extended Properties name Excel
-// reads and writes the workbook in Data Source through NPOI, as the Excel driver does.
+// reads and writes the workbook in Data Source through NPOI, as the Excel driver does; one whose
+// Extended Properties name text reads the files of the folder in Data Source, as the text driver
+// does (a Schema.ini section for the file rules over HDR).
 using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.RegularExpressions;
 using NPOI.SS.UserModel;
 
@@ -20,7 +23,7 @@ namespace System.Data.OleDb
     public class OleDbConnection : IDisposable
     {
         private string strProperties;
-        private bool bHeader;
+        private bool bHeader, bText;
         private IWorkbook wbWorkbook;
         //--
         public string DataSource { get; private set; }
@@ -33,11 +36,13 @@ namespace System.Data.OleDb
             DataSource = csb["Data Source"].ToString();
             strProperties = csb.ContainsKey("Extended Properties") ? csb["Extended Properties"].ToString().ToLower() : "";
             bHeader = !Regex.IsMatch(strProperties, @"hdr\s*=\s*no");
+            bText = strProperties.StartsWith("text");
             State = ConnectionState.Closed;
         }
         public void Open()
         {
-            using (MemoryStream ms = new MemoryStream(File.ReadAllBytes(DataSource)))
+            if (!bText)
+                using (MemoryStream ms = new MemoryStream(File.ReadAllBytes(DataSource)))
                 wbWorkbook = WorkbookFactory.Create(ms);
             State = ConnectionState.Open;
         }
@@ -64,12 +69,12 @@ namespace System.Data.OleDb
             }
             return dt;
         }
-        //--SELECT * FROM [Sheet$] or [Sheet$A2:F101], SELECT COUNT(*) FROM [Sheet$]
+        //--SELECT * FROM [Sheet$] or [Sheet$A2:F101] or [File.csv], SELECT COUNT(*) FROM the same
         internal DataTable Select(string strSQL)
         {
             Match m = Regex.Match(strSQL, @"^\s*SELECT\s+(?<what>\*|COUNT\(\*\))\s+FROM\s+\[(?<table>[^\]]+)\]\s*;?\s*$", RegexOptions.IgnoreCase);
             if (!m.Success) throw new InvalidOperationException("Not supported by the OLE DB stand-in: " + strSQL);
-            DataTable dt = ReadSheet(m.Groups["table"].Value);
+            DataTable dt = bText ? ReadText(m.Groups["table"].Value) : ReadSheet(m.Groups["table"].Value);
             if (m.Groups["what"].Value == "*") return dt;
             DataTable dtCount = new DataTable();
             dtCount.Columns.Add("Expr1000", typeof(int));
@@ -137,12 +142,60 @@ namespace System.Data.OleDb
                 }
                 lstRows.Add(arrValues);
             }
+            return BuildTable(strTable, (bHeader && lstRows.Count > 0) ? lstRows[0] : new string[0], lstRows.Skip(bHeader ? 1 : 0));
+        }
+        //--a blank or missing name is F<n>, n the 1-based column
+        private static DataTable BuildTable(string strTable, string[] arrNames, IEnumerable<string[]> lstRows)
+        {
             DataTable dt = new DataTable(strTable);
-            string[] arrHeader = (bHeader && lstRows.Count > 0) ? lstRows[0] : new string[arrRange[2] - arrRange[0] + 1];
-            for (int c = 0; c < arrHeader.Length; c++)
-                dt.Columns.Add(String.IsNullOrWhiteSpace(arrHeader[c]) ? "F" + (c + 1).ToString() : arrHeader[c].Trim().Replace('.', '#'));
-            foreach (string[] arrValues in lstRows.Skip(bHeader ? 1 : 0)) dt.Rows.Add(arrValues);
+            int iColumns = Math.Max(arrNames.Length, lstRows.Select(x => x.Length).DefaultIfEmpty(0).Max());
+            for (int c = 0; c < iColumns; c++)
+                dt.Columns.Add(c >= arrNames.Length || String.IsNullOrWhiteSpace(arrNames[c]) ? "F" + (c + 1).ToString() : arrNames[c].Trim().Replace('.', '#'));
+            foreach (string[] arrValues in lstRows) dt.Rows.Add(arrValues);
             return dt;
+        }
+        //--the text driver: ColNameHeader and colN="Name" of the file's Schema.ini section, else HDR
+        private DataTable ReadText(string strFile)
+        {
+            List<string[]> lstRecords = ReadRecords(File.ReadAllText(Path.Combine(DataSource, strFile)));
+            bool bNames = bHeader; List<string> lstNames = new List<string>();
+            string strSection = "", strSchema = Path.Combine(DataSource, "Schema.ini");
+            foreach (string strLine in File.Exists(strSchema) ? File.ReadAllLines(strSchema) : new string[0])
+            {
+                if (strLine.Trim().StartsWith("[")) strSection = strLine.Trim().Trim('[', ']');
+                if (!String.Equals(strSection, strFile, StringComparison.OrdinalIgnoreCase)) continue;
+                Match m = Regex.Match(strLine, @"^\s*ColNameHeader\s*=\s*(\w+)", RegexOptions.IgnoreCase);
+                if (m.Success) bNames = m.Groups[1].Value.ToLower() == "true";
+                m = Regex.Match(strLine, @"^\s*Col\d+\s*=\s*(""(?<name>[^""]*)""|(?<name>\S+))", RegexOptions.IgnoreCase);
+                if (m.Success) lstNames.Add(m.Groups["name"].Value);
+            }
+            //--the columns that Schema.ini names are all the columns
+            if (lstNames.Count > 0) lstRecords = lstRecords.Select(x => x.Take(lstNames.Count).ToArray()).ToList();
+            string[] arrNames = lstNames.Count > 0 ? lstNames.ToArray() : (bNames && lstRecords.Count > 0) ? lstRecords[0] : new string[0];
+            return BuildTable(strFile, arrNames, lstRecords.Skip(bNames ? 1 : 0));
+        }
+        //--records as RFC 4180 writes them: fields between commas, quoted from their start where they
+        //--hold commas, quotes ("") or line breaks; empty lines are no records
+        private static List<string[]> ReadRecords(string strText)
+        {
+            List<string[]> lstRecords = new List<string[]>(); List<string> lstFields = new List<string>();
+            StringBuilder sbField = new StringBuilder(); bool bQuoted = false;
+            for (int i = 0; i <= strText.Length; i++)
+            {
+                char c = i < strText.Length ? strText[i] : '\n';
+                if (bQuoted && c == '"' && i + 1 < strText.Length && strText[i + 1] == '"') { sbField.Append(c); i++; }
+                else if (c == '"' && (bQuoted || sbField.Length == 0)) bQuoted = !bQuoted;
+                else if (bQuoted || (c != ',' && c != '\r' && c != '\n')) sbField.Append(c);
+                else
+                {
+                    lstFields.Add(sbField.ToString()); sbField.Clear();
+                    if (c == ',') continue;
+                    if (c == '\r' && i + 1 < strText.Length && strText[i + 1] == '\n') i++;
+                    if (lstFields.Count > 1 || lstFields[0] != "") lstRecords.Add(lstFields.ToArray());
+                    lstFields.Clear();
+                }
+            }
+            return lstRecords;
         }
     }
     //---------------------------------
