@@ -625,8 +625,14 @@ namespace SystemLink_Offline_Load
                                 catch { dfInternalDetail.WRITE(true, "Table Name Failed to be assigned"); }
                             }
                             //--
-                            DataEntry.HEADER_ROW = lstData[0];
-                            lstData.RemoveAt(0);
+                            // A database table's header is its column names, and all its records
+                            // are data. A sheet read without a header has it in its first row.
+                            if (strProcessingType == Processing.MSDATABASE) DataEntry.HEADER_ROW = String.Join("|", table.Columns.Cast<DataColumn>().Select(x => x.ColumnName));
+                            else
+                            {
+                                DataEntry.HEADER_ROW = lstData[0];
+                                lstData.RemoveAt(0);
+                            }
                             DataEntry.DATA_ROWS = lstData.Select(x => new DATA_ROW(x)).ToArray();
                             lstDataEntries.Add(DataEntry);
                         }

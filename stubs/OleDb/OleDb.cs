@@ -3,13 +3,15 @@
 // Only the members that Form1 calls are here. A connection whose Extended Properties name Excel
 // reads and writes the workbook in Data Source through NPOI, as the Excel driver does; one whose
 // Extended Properties name text reads the files of the folder in Data Source, as the text driver
-// does (a Schema.ini section for the file rules over HDR).
+// does (a Schema.ini section for the file rules over HDR). Any other Data Source (an Access .mdb
+// file for the ACE provider) is taken to be a SQLite database, and runs the SQL as it is written.
 using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using Microsoft.Data.Sqlite;
 using NPOI.SS.UserModel;
 
 namespace System.Data.OleDb
@@ -23,8 +25,9 @@ namespace System.Data.OleDb
     public class OleDbConnection : IDisposable
     {
         private string strProperties;
-        private bool bHeader, bText;
+        private bool bHeader, bText, bDatabase;
         private IWorkbook wbWorkbook;
+        private SqliteConnection sqlDatabase;
         //--
         public string DataSource { get; private set; }
         public ConnectionState State { get; private set; }
@@ -37,11 +40,13 @@ namespace System.Data.OleDb
             strProperties = csb.ContainsKey("Extended Properties") ? csb["Extended Properties"].ToString().ToLower() : "";
             bHeader = !Regex.IsMatch(strProperties, @"hdr\s*=\s*no");
             bText = strProperties.StartsWith("text");
+            bDatabase = !bText && !strProperties.Contains("excel");
             State = ConnectionState.Closed;
         }
         public void Open()
         {
-            if (!bText)
+            if (bDatabase) (sqlDatabase = new SqliteConnection("Data Source=" + DataSource + ";Mode=ReadWrite")).Open();
+            else if (!bText)
                 using (MemoryStream ms = new MemoryStream(File.ReadAllBytes(DataSource)))
                 wbWorkbook = WorkbookFactory.Create(ms);
             State = ConnectionState.Open;
@@ -49,6 +54,7 @@ namespace System.Data.OleDb
         public void Close()
         {
             wbWorkbook = null;
+            if (sqlDatabase != null) sqlDatabase.Dispose();
             State = ConnectionState.Closed;
         }
         public void Dispose() { Close(); }
@@ -72,6 +78,14 @@ namespace System.Data.OleDb
         //--SELECT * FROM [Sheet$] or [Sheet$A2:F101] or [File.csv], SELECT COUNT(*) FROM the same
         internal DataTable Select(string strSQL)
         {
+            if (bDatabase)
+                using (SqliteDataReader reader = DatabaseCommand(strSQL, new OleDbParameterCollection()).ExecuteReader())
+                {
+                    DataTable dtDatabase = new DataTable();
+                    for (int c = 0; c < reader.FieldCount; c++) dtDatabase.Columns.Add(reader.GetName(c), typeof(object));
+                    while (reader.Read()) dtDatabase.Rows.Add(Enumerable.Range(0, reader.FieldCount).Select(c => reader.GetValue(c)).ToArray());
+                    return dtDatabase;
+                }
             Match m = Regex.Match(strSQL, @"^\s*SELECT\s+(?<what>\*|COUNT\(\*\))\s+FROM\s+\[(?<table>[^\]]+)\]\s*;?\s*$", RegexOptions.IgnoreCase);
             if (!m.Success) throw new InvalidOperationException("Not supported by the OLE DB stand-in: " + strSQL);
             DataTable dt = bText ? ReadText(m.Groups["table"].Value) : ReadSheet(m.Groups["table"].Value);
@@ -82,8 +96,9 @@ namespace System.Data.OleDb
             return dtCount;
         }
         //--UPDATE [Sheet$A5:B5] SET F1=?, F2=? : the values by position, the workbook saved at once
-        internal int Execute(string strSQL, List<object> lstValues)
+        internal int Execute(string strSQL, OleDbParameterCollection lstValues)
         {
+            if (bDatabase) return DatabaseCommand(strSQL, lstValues).ExecuteNonQuery();
             Match m = Regex.Match(strSQL, @"^\s*UPDATE\s+\[(?<table>[^\]]+)\]\s+SET\s+(?<set>.+?)\s*;?\s*$", RegexOptions.IgnoreCase);
             if (!m.Success) throw new InvalidOperationException("Not supported by the OLE DB stand-in: " + strSQL);
             int[] arrRange; ISheet sheet = GetSheet(m.Groups["table"].Value, out arrRange);
@@ -94,11 +109,19 @@ namespace System.Data.OleDb
                 for (int i = 0; i < arrSet.Length; i++)
                 {
                     int iColumn = arrRange[0] + int.Parse(arrSet[i].Split('=')[0].Trim().Substring(1)) - 1;
-                    (row.GetCell(iColumn) ?? row.CreateCell(iColumn)).SetCellValue(Convert.ToString(lstValues[i]));
+                    (row.GetCell(iColumn) ?? row.CreateCell(iColumn)).SetCellValue(Convert.ToString(lstValues[i].Value));
                 }
             }
             using (FileStream fs = new FileStream(DataSource, FileMode.Create, FileAccess.Write)) wbWorkbook.Write(fs, false);
             return arrRange[3] - arrRange[1] + 1;
+        }
+        //--the parameters by name
+        private SqliteCommand DatabaseCommand(string strSQL, OleDbParameterCollection lstValues)
+        {
+            SqliteCommand command = sqlDatabase.CreateCommand();
+            command.CommandText = strSQL;
+            foreach (KeyValuePair<string, object> parameter in lstValues) command.Parameters.AddWithValue(parameter.Key, parameter.Value);
+            return command;
         }
         //--
         private ISheet GetSheet(string strTable, out int[] arrRange)
@@ -199,9 +222,9 @@ namespace System.Data.OleDb
         }
     }
     //---------------------------------
-    public class OleDbParameterCollection : List<object>
+    public class OleDbParameterCollection : List<KeyValuePair<string, object>>
     {
-        public void AddWithValue(string strName, object value) { Add(value); }
+        public void AddWithValue(string strName, object value) { Add(new KeyValuePair<string, object>(strName, value)); }
     }
     public class OleDbCommand : IDisposable
     {
