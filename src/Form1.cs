@@ -1855,7 +1855,7 @@ namespace SystemLink_Offline_Load
                 {
                     // The key after the tag selects a setting. When nothing follows the tag, the
                     // mapping's ATTRIBUTE is used as the setting name.
-                    String strField = MappingField.COLUMN.Substring(strLook.IndexOf("[config_file]") + 13).Trim();
+                    String strField = MappingField.COLUMN.Substring(Math.Max(strLook.IndexOf("[config_file]"), strLook.IndexOf("[config file]")) + 13).Trim();
                     if (strField != "") strReturn = SystemLink.Default[strField].ToString();
                     else strReturn = SystemLink.Default[MappingField.ATTRIBUTE].ToString();
                 }
@@ -3131,7 +3131,7 @@ namespace SystemLink_Offline_Load
                     ResetDebugFiles();
                     //-------
                     lstMappingData = new List<MAPPING_DATA>(); lstDataEntries = new List<DATA_ENTRY>();
-                    lstInternalErrors = new List<VALIDATION_STATUS>(); lstAudits = new List<AUDIT>();
+                    lstInternalErrors = new List<VALIDATION_STATUS>(); lstAudits = new List<AUDIT>(); lstUpdateRows = new List<string>();
                     //--
                     lblError.Text = "";
                     SetPanelVisible(pnlSummary, false);
