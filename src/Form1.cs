@@ -2150,8 +2150,7 @@ namespace SystemLink_Offline_Load
                                             //--
                                             List<MAPPING_FIELD> lstMapField = new List<MAPPING_FIELD>();
                                             // Each delete identifies an operation by four [Value]
-                                            // key literals. These are lowercased when RecordList
-                                            // reads them with iRow -1.
+                                            // key literals, which RecordList reads with iRow -1.
                                             lstMapField.Add(CreateNewMappingField(true, dsTemp.Tables[0].Rows[j]["STID"].ToString(), "site","", "Y"));
                                             lstMapField.Add(CreateNewMappingField(true, dsTemp.Tables[0].Rows[j]["RTID"].ToString(), "routingIdentifier","", "Y"));
                                             lstMapField.Add(CreateNewMappingField(true, dsTemp.Tables[0].Rows[j]["RTVR"].ToString(), "routingVersion","", "Y"));
@@ -2759,6 +2758,21 @@ namespace SystemLink_Offline_Load
                                 }
                             }
                         }
+                        //-- Routing operations that XA holds and the data does not list are deleted
+                        foreach (MAPPING_DATA DeleteMapping in BuildDeleteRecords(lstDataEntries[j]) ?? new List<MAPPING_DATA>())
+                        {
+                            if (!SystemLinkRequest(lstDataEntries[j], DeleteMapping)) continue;
+                            reader = PostXML(ref client, strXmlDoc, strSystemURL, out strResponse);
+                            while (reader.Read())
+                            {
+                                if (reader.NodeType == XmlNodeType.Element && reader.Name == "DeleteResponse" && reader.GetAttribute("actionSucceeded") == "false")
+                                {
+                                    DATA_ROW DeleteRow = new DATA_ROW(); DeleteRow.MAPPINGS = new MAPPING_DATA[] { DeleteMapping };
+                                    SystemLinkError(DeleteRow, -1, 0, String.Format(AppMessage.EM0032, iCurrRow - 1, SystemLink.Default.SystemName), strResponse);
+                                }
+                            }
+                            reader.Close();
+                        }
                     }
                 }
                 //--
@@ -2839,7 +2853,7 @@ namespace SystemLink_Offline_Load
                         // Without a data row, values are taken from the "[value]" text in COLUMN.
                         // "blank" sends a space.
                         if (MappingData.FIELDS[l].COLUMN.ToLower() != "blank")
-                            strValue = MappingData.FIELDS[l].COLUMN.ToLower().
+                            strValue = MappingData.FIELDS[l].COLUMN.
                                 Substring(MappingData.FIELDS[l].COLUMN.ToLower().IndexOf("[value]") + 7);
                         else strValue = " ";
                     }

@@ -96,7 +96,7 @@ namespace SystemLink_Offline_Load.Tests
     {
         protected string strFolder = FormDriver.NewFolder();
         protected SystemLinkServer.SystemLinkServer server = FormDriver.StartServlet();
-        public void Dispose() { server.Stop(); }
+        public virtual void Dispose() { server.Stop(); }
 
         protected string InFolder(string strFile) { return Path.Combine(strFolder, strFile); }
         //--the Create and Update lines that the servlet stand-in printed
