@@ -47,8 +47,9 @@ namespace System.Data.OleDb
         {
             if (bDatabase) (sqlDatabase = new SqliteConnection("Data Source=" + DataSource + ";Mode=ReadWrite")).Open();
             else if (!bText)
-                using (MemoryStream ms = new MemoryStream(File.ReadAllBytes(DataSource)))
-                wbWorkbook = WorkbookFactory.Create(ms);
+            {
+                using (MemoryStream ms = new MemoryStream(File.ReadAllBytes(DataSource))) wbWorkbook = WorkbookFactory.Create(ms);
+            }
             State = ConnectionState.Open;
         }
         public void Close()
