@@ -70,7 +70,7 @@ namespace System.Data.OleDb
                 string strTable = wbWorkbook.GetSheetName(i) + "$";
                 if (schema == OleDbSchemaGuid.Columns)
                 {
-                    foreach (DataColumn dc in ReadSheet(strTable).Columns) dt.Rows.Add(strTable, dc.ColumnName);
+                    foreach (DataColumn dc in ReadSheet(strTable, true).Columns) dt.Rows.Add(strTable, dc.ColumnName);
                 }
                 else dt.Rows.Add(strTable);
             }
@@ -148,14 +148,15 @@ namespace System.Data.OleDb
             foreach (char c in strLetters.ToUpper()) iColumn = iColumn * 26 + (c - 'A' + 1);
             return iColumn - 1;
         }
-        //--HDR=YES names the columns from the range's first row, HDR=NO names them F1...Fn
-        private DataTable ReadSheet(string strTable)
+        //--HDR=YES names the columns from the range's first row, HDR=NO names them F1...Fn; for the
+        //--columns alone, only that first row is read
+        private DataTable ReadSheet(string strTable, bool bColumnsOnly = false)
         {
             int[] arrRange; ISheet sheet = GetSheet(strTable, out arrRange);
             DataFormatter formatter = new DataFormatter();
             IFormulaEvaluator evaluator = wbWorkbook.GetCreationHelper().CreateFormulaEvaluator();
             List<string[]> lstRows = new List<string[]>();
-            for (int r = arrRange[1]; r <= Math.Min(arrRange[3], sheet.LastRowNum); r++)
+            for (int r = arrRange[1]; r <= Math.Min(bColumnsOnly ? arrRange[1] : arrRange[3], sheet.LastRowNum); r++)
             {
                 IRow row = sheet.GetRow(r);
                 string[] arrValues = new string[arrRange[2] - arrRange[0] + 1];
