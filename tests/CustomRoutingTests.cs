@@ -15,7 +15,7 @@ namespace SystemLink_Offline_Load.Tests
         public CustomRoutingTests()
         {
             SystemLink.Default["ClientId"] = "FENNONO";
-            XADatabaseTests.Xa("DELETE FROM AMFLIB1.RTGHDR", "DELETE FROM AMFLIB1.RTGOPR",
+            Xa("DELETE FROM AMFLIB1.RTGHDR", "DELETE FROM AMFLIB1.RTGOPR",
                 "INSERT INTO AMFLIB1.RTGHDR VALUES ('S1', 'RT2', '1', 'Old'), ('S1', 'RT3', '1', 'Same')",
                 "INSERT INTO AMFLIB1.RTGOPR VALUES ('S1', 'RT1', '1', '10', 'WC1', '1', '1', 'Cut', '0', '1', '10'), " +
                 "('S1', 'RT1', '1', '20', 'WC2', '1', '1', 'Drill', '0', '1', '10'), ('S1', 'RT1', '1', '30', 'WC3', '1', '1', 'Paint', '0', '1', '10')");

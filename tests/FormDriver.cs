@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Npgsql;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
@@ -84,10 +85,23 @@ namespace SystemLink_Offline_Load.Tests
                     .Select(c => row.GetCell(c) == null ? "" : row.GetCell(c).ToString()).ToArray()).ToList();
             }
         }
-        //--an Item mapping: C the item number (key, size 10), D the description (size 20)
-        public static string[] ItemMapping(string strAction, string strSheet = "Items")
+        //--runs SQL on XA's database (the IBM i stand-in) as the XA user, a row of values a '|' joins a row
+        public static List<string> Xa(params string[] arrSQL)
         {
-            return new[] { "#SHEET " + strSheet, "Domain Class|com.mapics.epdm.Item", "Action|" + strAction, "Template|none",
+            List<string> lstRows = new List<string>();
+            using (NpgsqlConnection connection = new NpgsqlConnection("Host=localhost;Username=" + USER + ";Password=" + PASSWORD))
+            {
+                connection.Open();
+                foreach (string strSQL in arrSQL)
+                    using (NpgsqlDataReader reader = new NpgsqlCommand(strSQL, connection).ExecuteReader())
+                        while (reader.Read()) lstRows.Add(string.Join("|", Enumerable.Range(0, reader.FieldCount).Select(x => reader[x])));
+            }
+            return lstRows;
+        }
+        //--an Item mapping: C the item number (key, size 10), D the description (size 20)
+        public static string[] ItemMapping(string strAction)
+        {
+            return new[] { "#SHEET Items", "Domain Class|com.mapics.epdm.Item", "Action|" + strAction, "Template|none",
                 "Column|Attribute|Type|Key|Size|Field", "C|itemNumber|A|Y|10", "D|description|A|N|20" };
         }
     }

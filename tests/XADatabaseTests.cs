@@ -1,8 +1,5 @@
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using Npgsql;
 using Xunit;
 using static SystemLink_Offline_Load.Tests.FormDriver;
 
@@ -16,18 +13,6 @@ namespace SystemLink_Offline_Load.Tests
             Xa("CREATE TABLE IF NOT EXISTS AMFLIB1.ITMAST (ITNO VARCHAR(15), ITDSC VARCHAR(30), ITCLS VARCHAR(3), ITENV VARCHAR(10))",
                 "DELETE FROM AMFLIB1.ITMAST",
                 "INSERT INTO AMFLIB1.ITMAST VALUES ('X100', 'Axle', 'AX', 'XAENV1'), ('X200', 'Bearing', 'BR', 'XAENV1'), ('X300', 'Cog', 'CG', 'OTHER')");
-        }
-        public static List<string> Xa(params string[] arrSQL)
-        {
-            List<string> lstRows = new List<string>();
-            using (NpgsqlConnection connection = new NpgsqlConnection("Host=localhost;Username=" + USER + ";Password=" + PASSWORD))
-            {
-                connection.Open();
-                foreach (string strSQL in arrSQL)
-                    using (NpgsqlDataReader reader = new NpgsqlCommand(strSQL, connection).ExecuteReader())
-                        while (reader.Read()) lstRows.Add(string.Join("|", Enumerable.Range(0, reader.FieldCount).Select(x => reader[x])));
-            }
-            return lstRows;
         }
         string Mapping(string strFile, params string[] arrLines)
         {

@@ -20,7 +20,7 @@ namespace SystemLinkServer
         private string strUser, strPassword;
         private List<string> lstSessions = new List<string>();
         //--domain class and key, then the object's properties
-        public Dictionary<string, Dictionary<string, string>> OBJECTS = new Dictionary<string, Dictionary<string, string>>();
+        private Dictionary<string, Dictionary<string, string>> OBJECTS = new Dictionary<string, Dictionary<string, string>>();
         public List<string> LINES = new List<string>();
 
         public static void Main(string[] args)
