@@ -721,9 +721,10 @@ namespace SystemLink_Offline_Load
                 //------
                 if (ds.Tables.Count > 0)
                 {
-                    // The CSV batch table is kept so results can be written into it and saved back
-                    // by WriteCSV at the end.
-                    if (strProcessingType == Processing.CSV) dtCSVData = ds.Tables[iTable];
+                    // The first CSV batch table is kept and each later batch's rows are added to it,
+                    // so results can be written into it and the whole file saved back by WriteCSV at the end.
+                    if (strProcessingType == Processing.CSV && iStartRow == 2) dtCSVData = ds.Tables[iTable];
+                    else if (strProcessingType == Processing.CSV) dtCSVData.Merge(ds.Tables[iTable]);
                     DataTable table = ds.Tables[iTable];
                     //----
                     List<string> lstData = new List<string>();
@@ -1344,9 +1345,8 @@ namespace SystemLink_Offline_Load
                     {
                         da.SelectCommand = myOleDbCommand;
                         table = new DataTable(getFileName(FileName, false));
-                        // Fill takes a start record and a maximum record count. The second
-                        // argument is start plus batch size, capped at the total row count.
-                        da.Fill(iStartRow, (iStartRow + iBatchSize) > iMaxRows ? iMaxRows : iStartRow + iBatchSize, table);
+                        // Fill takes a start record and a maximum record count: one batch.
+                        da.Fill(iStartRow, iBatchSize, table);
                         _dataTables.Tables.Add(table);
                     }
                 }
@@ -3173,7 +3173,7 @@ namespace SystemLink_Offline_Load
                             // if counting failed, and then just one batch runs.
                             while (iCurrTable < iMaxTables || iMaxTables == -1)
                             {
-                                while (iCurrRow < iMaxRows || iMaxRows == -1)
+                                while (iCurrRow <= iMaxRows || iMaxRows == -1)
                                 {
                                     lstDataEntries = new List<DATA_ENTRY>();
                                     if (bContinue) bContinue = ValidateDataContent(true, iCurrTable, iCurrRow);
