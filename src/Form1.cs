@@ -1075,8 +1075,8 @@ namespace SystemLink_Offline_Load
                 if (oleDataDbConnection.State == ConnectionState.Closed) OpenExcelSheet(FileName, false);
                 oleDbConnection = oleDataDbConnection;
                 DataTable schemaTable = oleDbConnection.GetOleDbSchemaTable(OleDbSchemaGuid.Tables_Info, null);
-                // Results always go to the first sheet returned by the schema.
-                DataRow schemaRow = schemaTable.Rows[0];
+                // Results go to the sheet being loaded, in the order the schema returns them.
+                DataRow schemaRow = schemaTable.Rows[iCurrTable];
                 using (OleDbCommand myOleDbCommand = new OleDbCommand())
                 {
                     myOleDbCommand.Connection = oleDbConnection;
@@ -1383,7 +1383,7 @@ namespace SystemLink_Offline_Load
                         //--
                         if (iMaxRows == -1)
                         {
-                            myOleDbCommand.CommandText = String.Format("SELECT COUNT(*) FROM [{0}]", schemaRow["TABLE_NAME"].ToString());
+                            myOleDbCommand.CommandText = String.Format("SELECT COUNT(*) FROM [{0}]", dbTableSchema.Rows[iCurrTable]["TABLE_NAME"].ToString());
                             using (OleDbDataAdapter da = new OleDbDataAdapter())
                             {
                                 da.SelectCommand = myOleDbCommand;
@@ -2312,14 +2312,13 @@ namespace SystemLink_Offline_Load
             if (strXml != "")
             {
                 dfInternalDetail.WRITE(true, "Posting XML...");
-                // The request is ASCII-encoded, so characters outside ASCII are sent as "?". The
-                // same applies when decoding the response.
-                byte[] byXmlData = System.Text.Encoding.ASCII.GetBytes(strXml);
+                // The request is sent, and the response read, as UTF-8, XML's default encoding.
+                byte[] byXmlData = System.Text.Encoding.UTF8.GetBytes(strXml);
                 client.Headers.Add("Content-Type", "text/xml");
                 byte[] byResponse = client.UploadData(strSystemURL, byXmlData);
                 var strResult = new XDocument();
                 //--
-                strResponse = System.Text.Encoding.ASCII.GetString(byResponse);
+                strResponse = System.Text.Encoding.UTF8.GetString(byResponse);
                 // A response that is not well-formed XML throws out of PostXML to the caller.
                 strResult = XDocument.Parse(strResponse);
                 //--
@@ -3189,7 +3188,9 @@ namespace SystemLink_Offline_Load
                                 }
                                 //--
                                 if (iMaxTables == -1) { break; }
-                                iCurrTable++;
+                                // The next sheet starts again at its own row 2, with its own row
+                                // count and header.
+                                iCurrTable++; iCurrRow = 2; iMaxRows = -1; strRowHeader = "";
                             }
                         }
                         else

@@ -25,17 +25,22 @@ namespace SystemLink_Offline_Load.Tests
         [Theory]
         [InlineData(".xlsx")]
         [InlineData(".xls")]
-        public void SubmitLoadsEachRowAndSkipsSucceededRowsNextTime(string strExtension)
+        public void SubmitLoadsEachRowOfEachSheetAndSkipsSucceededRowsNextTime(string strExtension)
         {
             string strMapping = Workbook(InFolder("Items" + strExtension), ItemMapping("Create"));
-            string strData = Data("Data" + strExtension, "||A100|Widget", "||A200|Gadget");
+            string strData = Workbook(InFolder("Data" + strExtension), "#SHEET Data", "Error|Result|Item|Description", "||A100|Widget", "||A200|Gädget",
+                "#SHEET More", "Error|Result|Item|Description", "||A300|Bracket", "||A400|Hinge", "||A500|Plate");
             using (Form1 form = Login())
             {
                 Submit(form, strMapping, strData);
                 Assert.Equal(new[] {
                     "Create com.mapics.epdm.Item [itemNumber=A100] {description=Widget} Succeeded",
-                    "Create com.mapics.epdm.Item [itemNumber=A200] {description=Gadget} Succeeded" }, Creates());
+                    "Create com.mapics.epdm.Item [itemNumber=A200] {description=Gädget} Succeeded",
+                    "Create com.mapics.epdm.Item [itemNumber=A300] {description=Bracket} Succeeded",
+                    "Create com.mapics.epdm.Item [itemNumber=A400] {description=Hinge} Succeeded",
+                    "Create com.mapics.epdm.Item [itemNumber=A500] {description=Plate} Succeeded" }, Creates());
                 Assert.Equal(new[] { "Succeeded", "Succeeded" }, ReadSheet(strData).Skip(1).Select(x => x[1]));
+                Assert.Equal(new[] { "Succeeded", "Succeeded", "Succeeded" }, ReadSheet(strData, 1).Skip(1).Select(x => x[1]));
                 Assert.Equal("-I- Upload Complete", Message(form));
                 foreach (string strDebug in new[] { "XMLFull", "XMLErrors", "InternalDetail", "SuccessFailure" })
                     Assert.True(File.Exists(Path.Combine(PROGRAM_FOLDER, DateTime.Today.ToString("dd_MM_yyyy") + "_Items_" + strDebug + ".txt")));

@@ -74,12 +74,12 @@ namespace SystemLink_Offline_Load.Tests
             using (FileStream fs = File.Create(strFile)) workbook.Write(fs);
             return strFile;
         }
-        //--the first sheet, a row of cell texts a row
-        public static List<string[]> ReadSheet(string strFile)
+        //--a sheet, the first by default, a row of cell texts a row
+        public static List<string[]> ReadSheet(string strFile, int iSheet = 0)
         {
             using (FileStream fs = File.OpenRead(strFile))
             {
-                ISheet sheet = WorkbookFactory.Create(fs).GetSheetAt(0);
+                ISheet sheet = WorkbookFactory.Create(fs).GetSheetAt(iSheet);
                 return Enumerable.Range(0, sheet.LastRowNum + 1).Select(r => sheet.GetRow(r))
                     .Select(row => row == null ? new string[0] : Enumerable.Range(0, Math.Max(0, (int)row.LastCellNum))
                     .Select(c => row.GetCell(c) == null ? "" : row.GetCell(c).ToString()).ToArray()).ToList();

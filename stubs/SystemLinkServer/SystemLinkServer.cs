@@ -40,14 +40,14 @@ namespace SystemLinkServer
         //--
         private void Answer(HttpListenerContext context)
         {
-            string strRequest = new StreamReader(context.Request.InputStream, Encoding.ASCII).ReadToEnd();
+            string strRequest = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
             XElement xeResponse;
             lock (OBJECTS)
             {
                 using (XmlReader reader = XmlReader.Create(new StringReader(strRequest), new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore }))
                     xeResponse = Respond(XDocument.Load(reader).Root.Elements().First());
             }
-            byte[] byResponse = Encoding.ASCII.GetBytes(new XElement("System-Link", xeResponse).ToString());
+            byte[] byResponse = Encoding.UTF8.GetBytes(new XElement("System-Link", xeResponse).ToString());
             context.Response.ContentType = "text/xml";
             context.Response.OutputStream.Write(byResponse, 0, byResponse.Length);
             context.Response.Close();
