@@ -2776,6 +2776,8 @@ namespace SystemLink_Offline_Load
                 }
                 //--
                 InsertAuditsIntoXA();
+                // Each batch inserts only its own audit rows.
+                lstAudits.Clear();
                 //--
                 showSystemMessage(String.Format(AppMessage.EM0045));
                 //--
@@ -3145,6 +3147,7 @@ namespace SystemLink_Offline_Load
                     //-------
                     lstMappingData = new List<MAPPING_DATA>(); lstDataEntries = new List<DATA_ENTRY>();
                     lstInternalErrors = new List<VALIDATION_STATUS>(); lstAudits = new List<AUDIT>(); lstUpdateRows = new List<string>();
+                    dtCSVData = null;
                     //--
                     lblError.Text = "";
                     SetPanelVisible(pnlSummary, false);
@@ -3204,8 +3207,8 @@ namespace SystemLink_Offline_Load
                         //------
                         CloseExcelSheet();
                         // CSV results live only in dtCSVData until the whole file is rewritten
-                        // here.
-                        if (strProcessingType == Processing.CSV) WriteCSV(txtData.Text, dtCSVData, ',');
+                        // here. A run that read no CSV rows leaves the file as it is.
+                        if (strProcessingType == Processing.CSV && dtCSVData != null) WriteCSV(txtData.Text, dtCSVData, ',');
                         //------
                         if (bContinue && lstInternalErrors.Count == 0) showSystemMessage(String.Format(AppMessage.EM0035));
                         else if (bContinue)

@@ -28,6 +28,12 @@ namespace SystemLink_Offline_Load.Tests
                 server.LINES.Clear();
                 Submit(form, strMapping, strData);
                 Assert.Equal(new[] { "Create com.mapics.epdm.Item [itemNumber=A100] {description=Again} Failed: com.mapics.epdm.Item [itemNumber=A100] already exists" }, Creates());
+                //--a mapping that fails its checks leaves another CSV file as it was
+                string strOther = InFolder("Other.csv");
+                File.WriteAllText(strOther, "Error,Result,Item,Description\n,,A300,Kept\n");
+                Submit(form, Workbook(InFolder("Bad.xlsx"), ItemMapping("Frobnicate")), strOther);
+                Assert.Equal("Error,Result,Item,Description\n,,A300,Kept\n", File.ReadAllText(strOther));
+                Assert.Equal("-I- Upload Failed", Message(form));
             }
         }
 
