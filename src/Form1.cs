@@ -1353,7 +1353,7 @@ namespace SystemLink_Offline_Load
             }
             catch (Exception e)
             {
-                showSystemMessage(String.Format("-E- Failed To Fetch CSV Data: ", e.Message));
+                showSystemMessage(String.Format("-E- Failed To Fetch CSV Data: {0}", e.Message));
             }
             return _dataTables;
         }
@@ -1426,7 +1426,7 @@ namespace SystemLink_Offline_Load
             if (strFileName.Trim() != "")
             {
                 Int32 intDotIndex = strFileName.LastIndexOf('.');
-                String strExt = strFileName.Substring(intDotIndex + 1);
+                String strExt = strFileName.Substring(intDotIndex + 1).ToLower();
                 //--
                 if (strExt != "xls" && strExt != "xlsx") bValid = showSystemMessage(string.Format(AppMessage.EM0011));
             }
@@ -1439,7 +1439,7 @@ namespace SystemLink_Offline_Load
             if (strFileName.Trim() != "")
             {
                 Int32 intDotIndex = strFileName.LastIndexOf('.');
-                String strExt = strFileName.Substring(intDotIndex + 1);
+                String strExt = strFileName.Substring(intDotIndex + 1).ToLower();
                 //--
                 if (strExt == "xls" || strExt == "xlsx") strProcessingType = Processing.EXCEL;
                 else if (strExt == "mdb") strProcessingType = Processing.MSDATABASE;
@@ -1987,10 +1987,10 @@ namespace SystemLink_Offline_Load
                             // to an integer, and a value of 0 prints as an empty string.
                             for (int j = 0; j < MappingField.DECIMAL_PLACES; j++) strFormatter += (j == 0) ? ".0" : "0";
                             strFormatter += "}";
-                            // The value is parsed with the current culture, so a comma decimal
-                            // separator is accepted. The result is normalised to a dot on the next
-                            // line.
-                            strReturn = String.Format(strFormatter, float.Parse(strReturn, currentCulture));
+                            // The value is parsed as a decimal, so every digit is kept, with the
+                            // current culture, so a comma decimal separator is accepted. The
+                            // result is normalised to a dot on the next line.
+                            strReturn = String.Format(strFormatter, decimal.Parse(strReturn, NumberStyles.Float | NumberStyles.AllowThousands, currentCulture));
                             strReturn = strReturn.Replace(',', '.');
                         }
                         //--
@@ -2262,7 +2262,7 @@ namespace SystemLink_Offline_Load
                             if (dsTemp.Tables[0].Rows.Count > 0)
                             {
                                 // For routing operations, any difference in the listed fields
-                                // triggers an update. Otherwise a create is sent. Every listed
+                                // triggers an update. Otherwise nothing is sent. Every listed
                                 // field must be mapped, or the position lookup throws.
                                 bool bDiff = ((strWorkCenter != dsTemp.Tables[0].Rows[0][mappingFields[wkcPos].FIELD].ToString()) ||
                                     (strMachReq != dsTemp.Tables[0].Rows[0][mappingFields[MCPos].FIELD].ToString()) ||
@@ -2273,7 +2273,7 @@ namespace SystemLink_Offline_Load
                                     (strOpStatus != dsTemp.Tables[0].Rows[0][mappingFields[OSPos].FIELD].ToString()));
                                 //--
                                 if (bDiff) strAction = Action.UPDATE;
-                                else strAction = Action.CREATE;
+                                else strAction = Action.NONE;
                             }
                             else strAction = Action.CREATE;
                         }

@@ -53,7 +53,7 @@ namespace SystemLink_Offline_Load.Tests
         }
 
         [Fact]
-        public void RoutingOperationGetsACreateOrAnUpdateAndOneTheDataDoesNotListADelete()
+        public void RoutingOperationGetsACreateAnUpdateOrNothingAndOneTheDataDoesNotListADelete()
         {
             string strSeed = Mapping("Seed.xlsx", "RoutingOperation", "Create", OPERATION_FIELDS);
             string strCustom = Mapping("Operation.xlsx", "RoutingOperation", "Custom", OPERATION_FIELDS);
@@ -61,12 +61,13 @@ namespace SystemLink_Offline_Load.Tests
             {
                 Submit(form, strSeed, Data("SeedData.xlsx", "||S1|RT1|1|10|WC1|1|1|Cut|0|1|10", "||S1|RT1|1|20|WC2|1|1|Drill|0|1|10", "||S1|RT1|1|30|WC3|1|1|Paint|0|1|10"));
                 server.LINES.Clear();
-                Submit(form, strCustom, Data("Data.xlsx", "||S1|RT1|1|10|WC9|1|1|Cut|0|1|10", "||S1|RT1|1|40|WC4|1|1|Polish|0|1|10"));
+                string strData = Data("Data.xlsx", "||S1|RT1|1|10|WC9|1|1|Cut|0|1|10", "||S1|RT1|1|30|WC3|1|1|Paint|0|1|10", "||S1|RT1|1|40|WC4|1|1|Polish|0|1|10");
+                Submit(form, strCustom, strData);
                 Assert.Equal(new[] {
                     "Update com.mapics.epdm.RoutingOperation [site=S1, routingIdentifier=RT1, routingVersion=1, operationSequence=10] {workCenter=WC9, machineRunTime=1, labourRunTime=1, description=Cut, setupHours=0, setupSize=1, status=10} Succeeded",
                     "Create com.mapics.epdm.RoutingOperation [site=S1, routingIdentifier=RT1, routingVersion=1, operationSequence=40] {workCenter=WC4, machineRunTime=1, labourRunTime=1, description=Polish, setupHours=0, setupSize=1, status=10} Succeeded",
-                    "Delete com.mapics.epdm.RoutingOperation [site=S1, routingIdentifier=RT1, routingVersion=1, operationSequence=20] {} Succeeded",
-                    "Delete com.mapics.epdm.RoutingOperation [site=S1, routingIdentifier=RT1, routingVersion=1, operationSequence=30] {} Succeeded" }, Requests());
+                    "Delete com.mapics.epdm.RoutingOperation [site=S1, routingIdentifier=RT1, routingVersion=1, operationSequence=20] {} Succeeded" }, Requests());
+                Assert.Equal(new[] { "Succeeded", "Succeeded", "Succeeded" }, ReadSheet(strData).Skip(1).Select(x => x[1]));
                 //--the servlet no longer holds them: a failed Delete is reported as a row's failure is
                 Submit(form, strCustom, Data("Again.xlsx", "||S1|RT1|1|10|WC9|1|1|Cut|0|1|10"));
                 Assert.Equal("-I- Upload Completed with Errors", Message(form));

@@ -44,8 +44,8 @@ namespace SystemLink_Offline_Load.Tests
                 "H|variant|A|Y", "I|quantity|N|N");
             using (Form1 form = Login())
             {
-                Submit(form, strMapping, Data("Data.xlsx", "||A100||3.456|1240315|  padded  |"));
-                Assert.Equal("Create com.mapics.epdm.Item [itemNumber=A100, variant= ] {price=3.46, date=20240315, noDate=00000000, padded=padded, blank=, quantity=0} Succeeded",
+                Submit(form, strMapping, Data("Data.xlsx", "||A100||123456.786|1240315|  padded  |"));
+                Assert.Equal("Create com.mapics.epdm.Item [itemNumber=A100, variant= ] {price=123456.79, date=20240315, noDate=00000000, padded=padded, blank=, quantity=0} Succeeded",
                     Creates().Single());
             }
         }
