@@ -485,15 +485,15 @@ namespace SystemLink_Offline_Load
         {
             get
             {
-                var version = System.Reflection.Assembly.GetExecutingAssembly()
+                var major = System.Reflection.Assembly.GetExecutingAssembly()
                     .GetName().Version.Major.ToString();
-                var minovrsion = System.Reflection.Assembly.GetExecutingAssembly()
+                var minor = System.Reflection.Assembly.GetExecutingAssembly()
                     .GetName().Version.Minor.ToString();
                 var build = System.Reflection.Assembly.GetExecutingAssembly()
                     .GetName().Version.Build.ToString();
                 var revision = System.Reflection.Assembly.GetExecutingAssembly()
                    .GetName().Version.Revision;
-                return string.Format("{0}.{1}.{2}.{3}", version, minovrsion, build, revision);
+                return string.Format("{0}.{1}.{2}.{3}", major, minor, build, revision);
             }
         }
         //--
@@ -1027,7 +1027,7 @@ namespace SystemLink_Offline_Load
             //--
             return ds;
         }
-        public void WriteCSV(string path, DataTable dtable, char serparationChar)
+        public void WriteCSV(string path, DataTable dtable, char separationChar)
         {
             List<string> lines = new List<string>();
             StringBuilder slines = new StringBuilder();
@@ -1041,7 +1041,7 @@ namespace SystemLink_Offline_Load
                     slines.Append(dc.ColumnName);
                     if ((dtable.Columns.Count - 1) > j)
                     {
-                        slines.Append(serparationChar); j++;
+                        slines.Append(separationChar); j++;
                     }
                 }
                 //
@@ -1053,7 +1053,7 @@ namespace SystemLink_Offline_Load
                     for (int h = 0; h < dtable.Columns.Count; h++)
                     {
                         slines.Append(Convert.ToString(dtable.Rows[i][h]));
-                        if (j > (h)) slines.Append(serparationChar);
+                        if (j > (h)) slines.Append(separationChar);
 
                     }
                     lines.Add(slines.ToString());
@@ -1200,27 +1200,27 @@ namespace SystemLink_Offline_Load
         {
             try
             {
-                String InitializeFunc = String.Empty;
+                String strConnectionString = String.Empty;
                 var ext = Path.GetExtension(FileName);
                 // Mapping workbooks are opened with a header row and data workbooks without one.
                 // The data's header is read as an ordinary row.
                 string HDR = bMapping ? "YES" : "NO";
                 if (ext.Equals(".xls", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    InitializeFunc = SystemLink.Default.xlsConnectionString;
+                    strConnectionString = SystemLink.Default.xlsConnectionString;
                 }
                 else if (ext.Equals(".csv", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    InitializeFunc = SystemLink.Default.CSVConnectionString;
+                    strConnectionString = SystemLink.Default.CSVConnectionString;
                 }
                 else if (ext.Equals(".xlsx", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    InitializeFunc = SystemLink.Default.xlsxConnectionString;
+                    strConnectionString = SystemLink.Default.xlsxConnectionString;
                 }
                 //--
                 if (bMapping)
                 {
-                    oleMappingDbConnection = new OleDbConnection(string.Format(InitializeFunc, FileName, HDR));
+                    oleMappingDbConnection = new OleDbConnection(string.Format(strConnectionString, FileName, HDR));
                     oleMappingDbConnection.Open();
 
                 }
@@ -1228,8 +1228,8 @@ namespace SystemLink_Offline_Load
                 {
                     // A CSV connection points at the folder, and the file is queried as a table by
                     // name.
-                    if (strProcessingType == Processing.CSV) oleDataDbConnection = new OleDbConnection(string.Format(InitializeFunc, getFilePath(FileName)));
-                    else oleDataDbConnection = new OleDbConnection(string.Format(InitializeFunc, FileName, HDR));
+                    if (strProcessingType == Processing.CSV) oleDataDbConnection = new OleDbConnection(string.Format(strConnectionString, getFilePath(FileName)));
+                    else oleDataDbConnection = new OleDbConnection(string.Format(strConnectionString, FileName, HDR));
                     oleDataDbConnection.Open();
                     dfInternalDetail.WRITE(true, "oleMDataDbConnection -  DATA Connection Open");
                 }
@@ -1621,13 +1621,13 @@ namespace SystemLink_Offline_Load
                     //--
                     for (int i = 0; i < lstMappingData.Count; i++)
                     {
-                        MAPPING_DATA MapppingData = lstMappingData[i];
+                        MAPPING_DATA MappingData = lstMappingData[i];
                         //--
                         if (i == 0 && strProcessingType == Processing.DATASOURCE)
                         {
-                            for (int j = 0; j < MapppingData.ROWS.Length; j++)
+                            for (int j = 0; j < MappingData.ROWS.Length; j++)
                             {
-                                if (j == 1) dataEntry = FetchDataSourceFromXA(MapppingData.ROWS[j]);
+                                if (j == 1) dataEntry = FetchDataSourceFromXA(MappingData.ROWS[j]);
                             }
                         }
                         else
@@ -1635,9 +1635,9 @@ namespace SystemLink_Offline_Load
                             //--
                             List<MAPPING_FIELD> lstMappingFields = new List<MAPPING_FIELD>();
                             String strValidationMessage = "";
-                            for (int j = 0; j < MapppingData.ROWS.Length; j++)
+                            for (int j = 0; j < MappingData.ROWS.Length; j++)
                             {
-                                String[] colmns = MapppingData.ROWS[j].Split('|');
+                                String[] colmns = MappingData.ROWS[j].Split('|');
                                 strValidationMessage = "";
                                 //--
                                 if (j == 0) bValid = ValidateDomainClass(lstMappingData[i], colmns, ref strValidationMessage);
@@ -1646,7 +1646,7 @@ namespace SystemLink_Offline_Load
                                 else if (j == 3) bValid = true;
                                 else
                                 {
-                                    String strRow = MapppingData.ROWS[j].Trim(new Char[] { ' ', '|' });
+                                    String strRow = MappingData.ROWS[j].Trim(new Char[] { ' ', '|' });
                                     if (strRow != "")
                                     {
                                         iBlanks = 0;
@@ -2225,7 +2225,7 @@ namespace SystemLink_Offline_Load
                     else if (MappingData.DOMAIN.ToLower() == "com.mapics.epdm.routingoperation")
                     {
                         strSQLSelect = @"SELECT * FROM AMFLIB{0}.RTGOPR WHERE STID = @STID AND RTID = @RTID AND RTVR = @RTVR AND OPSEQ = @OPSEQ";
-                        String strStid = "", strRtid = "", strRtvr = "", strooperationsequence = "";
+                        String strStid = "", strRtid = "", strRtvr = "", strOpseq = "";
                         String strWorkCenter = "", strMachReq = "", strLabReq = "", strOpDesc = "", strSetupHrs = "", strSetupSize = "", strOpStatus = "";
                         int wkcPos = -1, MCPos = -1, LRPos = -1, ODPos = -1, SHPos = -1, SSPos = -1, OSPos = -1;
 
@@ -2238,7 +2238,7 @@ namespace SystemLink_Offline_Load
                             else if (mappingFields[i].FIELD.Trim().ToUpper() == "RTVR")
                                 strRtvr = GetDataFromMapField(mappingFields[i], DataEntry, iDataRow, "");
                             else if (mappingFields[i].FIELD.Trim().ToUpper() == "OPSEQ")
-                                strooperationsequence = GetDataFromMapField(mappingFields[i], DataEntry, iDataRow, "");
+                                strOpseq = GetDataFromMapField(mappingFields[i], DataEntry, iDataRow, "");
                             else if (mappingFields[i].FIELD.Trim().ToUpper() == "WKCTR")
                             { wkcPos = i; strWorkCenter = GetDataFromMapField(mappingFields[i], DataEntry, iDataRow, ""); }
                             else if (mappingFields[i].FIELD.Trim().ToUpper() == "RUNMC")
@@ -2255,7 +2255,7 @@ namespace SystemLink_Offline_Load
                             { OSPos = i; strOpStatus = GetDataFromMapField(mappingFields[i], DataEntry, iDataRow, ""); }
                         }
                         //--
-                        DataSet dsTemp = FetchDataFromXA(strSQLSelect, new String[] { strStid, strRtid, strRtvr, strooperationsequence });
+                        DataSet dsTemp = FetchDataFromXA(strSQLSelect, new String[] { strStid, strRtid, strRtvr, strOpseq });
                         //--
                         if (dsTemp.Tables != null)
                         {
@@ -2413,7 +2413,7 @@ namespace SystemLink_Offline_Load
         {
             PROGRAM_PROGRESS Progress = new PROGRAM_PROGRESS();
             var client = new WebClient();
-            string strResponse = ""; int iRow = 0;
+            string strResponse = ""; int iFailedMapping = 0;
             string strError = ""; string strResponseMessage = "";
             List<bool> AnyCreateRecordsExist = new List<bool>();
             //--
@@ -2465,7 +2465,7 @@ namespace SystemLink_Offline_Load
                         {
                             Progress.RESET_FOR_ROW(); strResponseMessage = "";
                             strReportValueSizeError = "";
-                            iRow = 0; AnyCreateRecordsExist = new List<bool>();
+                            iFailedMapping = 0; AnyCreateRecordsExist = new List<bool>();
                             //--
                             showSystemMessage(String.Format(AppMessage.EM0044, iCurrRow + i));
                             //--
@@ -2530,10 +2530,10 @@ namespace SystemLink_Offline_Load
                                                                     bUpdateInserted = true;
                                                                 }
                                                             }
-                                                            // iRow records the mapping index that failed. The
-                                                            // audit message below takes its domain and action
-                                                            // from it.
-                                                            iRow = k; SystemLinkError(lstDataEntries[j].DATA_ROWS[i], i, k, strError, strResponse);
+                                                            // iFailedMapping records the mapping index that
+                                                            // failed. The audit message below takes its domain
+                                                            // and action from it.
+                                                            iFailedMapping = k; SystemLinkError(lstDataEntries[j].DATA_ROWS[i], i, k, strError, strResponse);
                                                             Progress.TRANSACTION_SUCCESS = false;
                                                             // Only the first failing response element in the
                                                             // reply is handled.
@@ -2542,14 +2542,14 @@ namespace SystemLink_Offline_Load
                                                         if (reader.Name == "UpdateResponse")
                                                         {
                                                             strError = String.Format(AppMessage.EM0031, iCurrRow + i, SystemLink.Default.SystemName);
-                                                            iRow = k; SystemLinkError(lstDataEntries[j].DATA_ROWS[i], i, k, strError, strResponse);
+                                                            iFailedMapping = k; SystemLinkError(lstDataEntries[j].DATA_ROWS[i], i, k, strError, strResponse);
                                                             Progress.TRANSACTION_SUCCESS = false;
                                                             break;
                                                         }
                                                         if (reader.Name == "DeleteResponse")
                                                         {
                                                             strError = String.Format(AppMessage.EM0032, iCurrRow + i, SystemLink.Default.SystemName);
-                                                            iRow = k; SystemLinkError(lstDataEntries[j].DATA_ROWS[i], i, k, strError, strResponse);
+                                                            iFailedMapping = k; SystemLinkError(lstDataEntries[j].DATA_ROWS[i], i, k, strError, strResponse);
                                                             Progress.TRANSACTION_SUCCESS = false;
                                                             break;
                                                         }
@@ -2707,8 +2707,8 @@ namespace SystemLink_Offline_Load
                                     //--
                                     try
                                     {
-                                        String strAuditMessage = (strId + " " + lstDataEntries[j].DATA_ROWS[i].MAPPINGS[iRow].DOMAIN + " " +
-                                            lstDataEntries[j].DATA_ROWS[i].MAPPINGS[iRow].XML_ACTION + " " + RemoveSpecialCharacters(strResponseMessage));
+                                        String strAuditMessage = (strId + " " + lstDataEntries[j].DATA_ROWS[i].MAPPINGS[iFailedMapping].DOMAIN + " " +
+                                            lstDataEntries[j].DATA_ROWS[i].MAPPINGS[iFailedMapping].XML_ACTION + " " + RemoveSpecialCharacters(strResponseMessage));
                                         // Audit text is limited to 254 characters.
                                         if (strAuditMessage.Length > 255) strAuditMessage = strAuditMessage.Substring(0, 254);
                                         //--
