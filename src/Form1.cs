@@ -313,7 +313,7 @@ namespace SystemLink_Offline_Load
         string strSessionHandle = null;
         string strXmlDoc = "";
         string strErrorMessage = "";
-        string strProcessingType = "Excel";
+        string strProcessingType = Processing.EXCEL;
         string DBConnectionExists = "";
         DataSet _dataTables = new DataSet();
         OleDbConnection oleDbConnection = null;
@@ -324,7 +324,6 @@ namespace SystemLink_Offline_Load
         int iMaxRows = -1;
         int iCurrTable = 0;
         int iCurrRow = 2;
-        string strRowTableName = "";
         string strRowHeader = "";
         DataTable dtCSVData = null;
         string strReportValueSizeError = "";
@@ -820,7 +819,7 @@ namespace SystemLink_Offline_Load
                             cmd.Parameters["@LOGRES"].Value = lstAudits[i].LOGRES;
                             cmd.Parameters["@LOGTXT"].Value = lstAudits[i].LOGTXT;
                             //--
-                            int response = cmd.ExecuteNonQuery();
+                            cmd.ExecuteNonQuery();
                         }
                     }
                 }
@@ -888,7 +887,7 @@ namespace SystemLink_Offline_Load
                             else break;
                             //--
                             if (strSQLAction.IndexOf(" ") != -1) lstFields.Add(strSQLAction.Substring(0, strSQLAction.IndexOf(" ")));
-                            else lstFields.Add(strSQLAction.ToString());
+                            else lstFields.Add(strSQLAction);
                             //-
                         }
                         String[] arrFilePaths = lstFilePaths.Distinct().ToArray();
@@ -962,7 +961,7 @@ namespace SystemLink_Offline_Load
                             // directly by ")" or "," keeps that character in its name.
                             strParam = strParam.Substring(strParam.IndexOf("@") + 1);
                             if (strParam.IndexOf(" ") != -1) lstParams.Add(strParam.Substring(0, strParam.IndexOf(" ")));
-                            else lstParams.Add(strParam.ToString());
+                            else lstParams.Add(strParam);
                         }
                         List<string> lstFields = new List<string>(), lstFilePaths = new List<string>();
                         string strSQLAction = strSQL;
@@ -984,7 +983,7 @@ namespace SystemLink_Offline_Load
                             else break;
                             //--
                             if (strSQLAction.IndexOf(" ") != -1) lstFields.Add(strSQLAction.Substring(0, strSQLAction.IndexOf(" ")));
-                            else lstFields.Add(strSQLAction.ToString());
+                            else lstFields.Add(strSQLAction);
                             //-
                         }
                         string[] arrFilePaths = lstFilePaths.Distinct().ToArray();
@@ -1031,7 +1030,6 @@ namespace SystemLink_Offline_Load
         {
             List<string> lines = new List<string>();
             StringBuilder slines = new StringBuilder();
-            string[] headerLines = new string[dtable.Columns.Count];
             int j = 0;
             //--
             using (StreamWriter writer = new StreamWriter(path))
@@ -1088,7 +1086,7 @@ namespace SystemLink_Offline_Load
                         strTableName.Replace("$", "").Replace("'", ""), iRow.ToString());
                     myOleDbCommand.Parameters.AddWithValue("@F1", strReturn ?? "");
                     myOleDbCommand.Parameters.AddWithValue("@F2", strPass ?? "");
-                    int response = myOleDbCommand.ExecuteNonQuery();
+                    myOleDbCommand.ExecuteNonQuery();
                     dfSuccessFailure.WRITE(true, String.Format("[Row {0}] [{1}] [{2}]", iRow, strReturn, strPass));
                 }
             }
@@ -1104,7 +1102,6 @@ namespace SystemLink_Offline_Load
             try
             {
                 string cs = @"Provider=Microsoft.ACE.OLEDB.12.0;Data Source={0};";
-                var ext = Path.GetExtension(FileName);
                 //--
                 using (OleDbConnection connection = oleDbConnection = new OleDbConnection(string.Format(cs, FileName)))
                 {
@@ -1143,11 +1140,9 @@ namespace SystemLink_Offline_Load
         }
         private void SetMSDatabase(string strObjectId, string FileName, string[] lstTableNames)
         {
-            DataSet ds = new DataSet();
             try
             {
                 string cs = @"Provider=Microsoft.ACE.OLEDB.12.0;Data Source={0};";
-                var ext = Path.GetExtension(FileName);
                 //--
                 using (OleDbConnection connection = oleDbConnection = new OleDbConnection(string.Format(cs, FileName)))
                 {
@@ -1162,7 +1157,7 @@ namespace SystemLink_Offline_Load
                                 lstTableNames[i], DateTime.Now.ToString("dd/MM/yyyy"));
                             myOleDbCommand.Parameters.AddWithValue("@NEWPARTNO", strObjectId);
                             //--
-                            int response = myOleDbCommand.ExecuteNonQuery();
+                            myOleDbCommand.ExecuteNonQuery();
                         }
                     }
                     oleDbConnection.Close();
@@ -1190,7 +1185,7 @@ namespace SystemLink_Offline_Load
                 // gives "Z", 28 gives "AB". 0 gives an empty string.
                 modulo = (dividend - 1) % 26;
                 columnName = Convert.ToChar(65 + modulo).ToString() + columnName;
-                dividend = (int)((dividend - modulo) / 26);
+                dividend = (dividend - modulo) / 26;
             }
 
             return columnName;
@@ -2127,9 +2122,9 @@ namespace SystemLink_Offline_Load
                                         for(int k = 0; k < dsTemp.Tables[0].Rows.Count; k++)
                                         {
                                             string rowId =
-                                                Convert.ToString(dsTemp.Tables[0].Rows[k]["RTID", DataRowVersion.Original].ToString()).Trim();
+                                                dsTemp.Tables[0].Rows[k]["RTID", DataRowVersion.Original].ToString().Trim();
                                             string rowSeq =
-                                                Convert.ToString(dsTemp.Tables[0].Rows[k]["OPSEQ", DataRowVersion.Original].ToString()).Trim();
+                                                dsTemp.Tables[0].Rows[k]["OPSEQ", DataRowVersion.Original].ToString().Trim();
                                             if (rowId == strId && rowSeq == strSeq)
                                                 dsTemp.Tables[0].Rows[k].Delete();
                                         }
@@ -2316,15 +2311,14 @@ namespace SystemLink_Offline_Load
                 byte[] byXmlData = System.Text.Encoding.UTF8.GetBytes(strXml);
                 client.Headers.Add("Content-Type", "text/xml");
                 byte[] byResponse = client.UploadData(strSystemURL, byXmlData);
-                var strResult = new XDocument();
                 //--
                 strResponse = System.Text.Encoding.UTF8.GetString(byResponse);
                 // A response that is not well-formed XML throws out of PostXML to the caller.
-                strResult = XDocument.Parse(strResponse);
+                XDocument xmlResult = XDocument.Parse(strResponse);
                 //--
                 dfInternalDetail.WRITE(true, "...Response Recieved");
                 //--
-                return strResult.CreateReader();
+                return xmlResult.CreateReader();
             }
             else
             {
@@ -2518,8 +2512,7 @@ namespace SystemLink_Offline_Load
                                                             {
                                                                 if (lstDataEntries[j].DATA_ROWS[i].MAPPINGS[k].ACTION == Action.CREATE)
                                                                 {
-                                                                    List<MAPPING_DATA> lstMAPP = new List<MAPPING_DATA>();
-                                                                    lstMAPP = lstDataEntries[j].DATA_ROWS[i].MAPPINGS.ToList();
+                                                                    List<MAPPING_DATA> lstMAPP = lstDataEntries[j].DATA_ROWS[i].MAPPINGS.ToList();
                                                                     // The copy shares the FIELDS, RESULT and ERROR
                                                                     // arrays of the original.
                                                                     MAPPING_DATA eleMAPP = new MAPPING_DATA(lstMAPP[k]);
@@ -2700,7 +2693,6 @@ namespace SystemLink_Offline_Load
                                     strId = strId.Length > 0 ? strId.Substring(0, strId.Length - 1) : "";
                                 }
                                 //--
-                                String strFileInput = getFileName(txtMapping.Text, true);
                                 if (lstDataEntries[j].DATA_ROWS[i].ROW_RESULT != DataResult.NULL)
                                 {
                                     dfInternalDetail.WRITE(true, "Building Audit Message");
@@ -2836,8 +2828,6 @@ namespace SystemLink_Offline_Load
             XElement xeDomainEntity = new XElement("DomainEntity");
             XElement xeTemp = new XElement("Key");
             //--
-            String[] strHeader = DataEntry.HEADER_ROW.Split('|');
-            //--
             bValid = true;
             for (int l = 0; l < MappingData.FIELDS.Length; l++)
             {
@@ -2942,7 +2932,7 @@ namespace SystemLink_Offline_Load
             // empty document as nothing to send.
             if (MappingData.XML_ACTION != Action.NONE)
             {
-                var xeActionComponent = (XElement)null;
+                XElement xeActionComponent;
                 // RecordList sets bValid to false when a key field resolves to an empty value
                 // under the configured client id. In that case it returns null, and the request is
                 // built without a DomainEntity.
@@ -3123,7 +3113,7 @@ namespace SystemLink_Offline_Load
             for (int i = 1; i < 10; i++)
             {
                 iMaxTables = -1; iCurrTable = 0; iMaxRows = -1; iCurrRow = 2;
-                strRowTableName = ""; strRowHeader = "";
+                strRowHeader = "";
                 if (strFileName.StartsWith("STD_"))
                 {
                     if (i == 1) strPath = System.IO.Path.GetDirectoryName(Application.ExecutablePath) + "\\Standard Mappings\\" + strFileName;
