@@ -1474,12 +1474,12 @@ namespace SystemLink_Offline_Load
             }
             else
             {
-                String strContainer = arrColumn[1].Trim().ToLower();
-                if (strContainer != Action.CREATE.ToLower() &&
-                    strContainer != Action.UPDATE.ToLower() &&
-                    strContainer != Action.DELETE.ToLower() &&
-                    strContainer != Action.CUSTOM.ToLower() &&
-                    strContainer.ToUpper().IndexOf("FLAG") == -1)
+                String strAction = arrColumn[1].Trim().ToLower();
+                if (strAction != Action.CREATE.ToLower() &&
+                    strAction != Action.UPDATE.ToLower() &&
+                    strAction != Action.DELETE.ToLower() &&
+                    strAction != Action.CUSTOM.ToLower() &&
+                    strAction.ToUpper().IndexOf("FLAG") == -1)
                 {
                     strError = String.Format(AppMessage.EM0015);
                     return false;
@@ -1489,8 +1489,8 @@ namespace SystemLink_Offline_Load
                     // Actions containing FLAG keep their original casing. Standard actions are
                     // normalised, for example "create" becomes "Create", so they compare equal to
                     // the Action constants.
-                    if (strContainer.ToUpper().IndexOf("FLAG") != -1) MappingData.ACTION = arrColumn[1].Trim();
-                    else MappingData.ACTION = UppercaseFirst(strContainer);
+                    if (strAction.ToUpper().IndexOf("FLAG") != -1) MappingData.ACTION = arrColumn[1].Trim();
+                    else MappingData.ACTION = UppercaseFirst(strAction);
                     //--
                     bool bCFUExists = false;
                     if (arrColumn.Length > 2)
@@ -1632,12 +1632,12 @@ namespace SystemLink_Offline_Load
                             String strValidationMessage = "";
                             for (int j = 0; j < MappingData.ROWS.Length; j++)
                             {
-                                String[] colmns = MappingData.ROWS[j].Split('|');
+                                String[] arrColumn = MappingData.ROWS[j].Split('|');
                                 strValidationMessage = "";
                                 //--
-                                if (j == 0) bValid = ValidateDomainClass(lstMappingData[i], colmns, ref strValidationMessage);
-                                else if (j == 1) bValid = ValidateAction(lstMappingData[i], colmns, ref strValidationMessage);
-                                else if (j == 2) bValid = ValidateTemplate(lstMappingData[i], colmns, ref strValidationMessage);
+                                if (j == 0) bValid = ValidateDomainClass(lstMappingData[i], arrColumn, ref strValidationMessage);
+                                else if (j == 1) bValid = ValidateAction(lstMappingData[i], arrColumn, ref strValidationMessage);
+                                else if (j == 2) bValid = ValidateTemplate(lstMappingData[i], arrColumn, ref strValidationMessage);
                                 else if (j == 3) bValid = true;
                                 else
                                 {
@@ -1646,7 +1646,7 @@ namespace SystemLink_Offline_Load
                                     {
                                         iBlanks = 0;
                                         MAPPING_FIELD MappingField = null;
-                                        bValid = ValidateMappingCSV(lstMappingData[i], colmns, ref strValidationMessage, out MappingField);
+                                        bValid = ValidateMappingCSV(lstMappingData[i], arrColumn, ref strValidationMessage, out MappingField);
                                         lstMappingFields.Add(MappingField);
                                     }
                                     else
@@ -2078,7 +2078,7 @@ namespace SystemLink_Offline_Load
             {
                 List<MAPPING_DATA> lstDelMappings = new List<MAPPING_DATA>();
                 string strStid = "", strRtid = "", strRtvr = "";
-                int rtidPos = -1, opseq = -1;
+                int rtidPos = -1, opseqPos = -1;
                 //--
                 for (int i = 0; i < DataEntry.DATA_ROWS[0].MAPPINGS.Length; i++)
                 {
@@ -2103,7 +2103,7 @@ namespace SystemLink_Offline_Load
                                     else if (mappingFields[k].FIELD.Trim().ToUpper() == "RTVR")
                                         strRtvr = GetDataFromMapField(mappingFields[k], DataEntry, j, "");
                                     else if (mappingFields[k].FIELD.Trim().ToUpper() == "OPSEQ")
-                                        opseq = k;
+                                        opseqPos = k;
                                 }
                             }
                             //--
@@ -2117,7 +2117,7 @@ namespace SystemLink_Offline_Load
                                     for (int j = 0; j < DataEntry.DATA_ROWS.Length; j++)
                                     {
                                         string strId = GetDataFromMapField(mappingFields[rtidPos], DataEntry, j, "").Trim();
-                                        string strSeq = GetDataFromMapField(mappingFields[opseq], DataEntry, j, "").Trim();
+                                        string strSeq = GetDataFromMapField(mappingFields[opseqPos], DataEntry, j, "").Trim();
                                         //--
                                         for(int k = 0; k < dsTemp.Tables[0].Rows.Count; k++)
                                         {
@@ -2185,8 +2185,8 @@ namespace SystemLink_Offline_Load
                     {
                         strSQLSelect = @"SELECT * FROM AMFLIB{0}.RTGHDR WHERE STID = @STID AND RTID = @RTID AND RTVR = @RTVR";
                         String strStid = "", strRtid = "", strRtvr = "";
-                        String strRtidValue = "";
-                        int rtidPos = -1;
+                        String strRthd = "";
+                        int rthdPos = -1;
                         for (int i = 0; i < mappingFields.Length; i++)
                         {
                             if (mappingFields[i].FIELD.Trim().ToUpper() == "STID")
@@ -2196,7 +2196,7 @@ namespace SystemLink_Offline_Load
                             else if (mappingFields[i].FIELD.Trim().ToUpper() == "RTVR")
                                 strRtvr = GetDataFromMapField(mappingFields[i], DataEntry, iDataRow, "");
                             else if (mappingFields[i].FIELD.Trim().ToUpper() == "RTHD")
-                            { rtidPos = i; strRtidValue = GetDataFromMapField(mappingFields[i], DataEntry, iDataRow, ""); }
+                            { rthdPos = i; strRthd = GetDataFromMapField(mappingFields[i], DataEntry, iDataRow, ""); }
                         }
                         //--
                         DataSet dsTemp = FetchDataFromXA(strSQLSelect, new String[] { strStid, strRtid, strRtvr });
@@ -2208,7 +2208,7 @@ namespace SystemLink_Offline_Load
                                 // For routings, an update is chosen only when the stored value for
                                 // the RTHD field differs. An unchanged existing record sends
                                 // nothing.
-                                bool bDiff = (strRtidValue != dsTemp.Tables[0].Rows[0][mappingFields[rtidPos].FIELD].ToString());
+                                bool bDiff = (strRthd != dsTemp.Tables[0].Rows[0][mappingFields[rthdPos].FIELD].ToString());
                                 //--
                                 if (bDiff) strAction = Action.UPDATE;
                             }
